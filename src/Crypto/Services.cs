@@ -1,0 +1,11 @@
+using System.Security.Cryptography;
+
+namespace Crypto
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    internal class Services
+    {
+    }
+}
