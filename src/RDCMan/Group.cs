@@ -39,6 +39,9 @@ namespace RDCMan
 		{
 			UpdateSettings(dlg);
 			Text = dlg.GroupNameTextBox.Text;
+			inheritDisplay = dlg.InheritDisplayCheckBox.Checked;
+			liveThumbnailUpdates = dlg.LiveThumbnailUpdatesCheckBox.Checked;
+			showDisconnectedThumbnails = dlg.ShowDisconnectedThumbnailsCheckBox.Checked;
 			ServerTree.AddGroup(this, parent);
 		}
 			

@@ -48,6 +48,21 @@
       /// </summary>
       private string password;
 
+      /// <summary>
+      /// Every node starts inheriting each page from its parent, with the values a new dialog's
+      /// SetDefaults leaves, so a node with no parent still has values to connect with.
+      /// </summary>
+      protected RDCTreeNode()
+      {
+        this.InheritLogonSettings = new InheritSettingsType("Logon Settings");
+        this.InheritRemoteDesktop = new InheritSettingsType("Remote Desktop");
+        this.InheritLocalResources = new InheritSettingsType("Local Resources");
+        this.port = DefaultRDPPort;
+        this.RemoteDesktopSize = new RDCSize(1024, 768);
+        this.KeyboardHookMode = Client.KeyboardHookMode.FullScreenClient;
+        this.needToUpdateInheritedSettings = true;
+      }
+
       public abstract void Show();
       public abstract void Hide();
 
@@ -514,8 +529,9 @@
         UpdateValue(dlg.userNameTextBox, ref userName, ref anyChanged);
 
         // The field holds encrypted text, so the dialog text is compared against the decrypted
-        // password.
-        if (dlg.passwordTextBox.Text != this.clearTextPassword)
+        // password. The dialog shows a placeholder for a stored password, so only text the user
+        // typed is taken.
+        if (dlg.passwordTextBox.Modified && dlg.passwordTextBox.Text != this.clearTextPassword)
         {
           anyChanged = true;
           this.clearTextPassword= dlg.passwordTextBox.Text;

@@ -483,8 +483,8 @@ namespace RDCMan
 			radio.Checked = true;
 
 			CustomSizeDialog dialog = new CustomSizeDialog();
-			// The button caption holds the current custom size. UpdateSettings writes it with
-			// RDCSize.ToString, and the OK branch below writes it as "W x H". RDCSize.FromString
+			// The button caption holds the current custom size. UpdateSettings and SetDefaults
+			// write it with RDCSize.ToString, and the OK branch below writes it as "W x H". RDCSize.FromString
 			// must be able to read both forms back.
 			RDCSize size = RDCSize.FromString( button.Text );
 			dialog.widthTextBox.Text = size.Width.ToString();
@@ -640,6 +640,7 @@ namespace RDCMan
 			this.InheritRemoteDesktop.FromParentCheck.Checked = true;
 			this.rdsSameAsCARadio.Checked = true;
 			this.rds1024x768radio.Checked = true;
+			this.rdsCustomButton.Text = new RDCSize( 1024, 768 ).ToString();
 
 			// Local resources
 			this.InheritLocalResources.FromParentCheck.Checked = true;

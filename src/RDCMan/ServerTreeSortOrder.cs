@@ -1,0 +1,8 @@
+namespace RDCMan
+{
+    public enum ServerTreeSortOrder
+    {
+        ByTypeThenByName,
+        ByName
+    }
+}
