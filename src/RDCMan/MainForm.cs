@@ -221,7 +221,7 @@ namespace RDCMan
                 XmlDocument doc = new XmlDocument();
                 doc.Load(file);
 
-                ServerTree.SelectedNode = null;
+                ServerTree.Deselect();
                 foreach (RDCTreeNode node in new ArrayList(ServerTree.Nodes))
                 {
                     if (node is BuiltinVirtualGroup)
@@ -360,7 +360,7 @@ namespace RDCMan
             }
             TreeNode selected = ServerTree.SelectedNode;
             if (selected == group || (selected != null && selected.Parent == group))
-                ServerTree.SelectedNode = null;
+                ServerTree.Deselect();
             ServerTree.Nodes.Remove(group);
         }
 

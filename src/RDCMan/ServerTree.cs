@@ -147,13 +147,32 @@ namespace RDCMan
         }
 
         /// <summary>
-        /// A node that can't be removed is asked too: it refuses and tells the user why.
+        /// A node that can't be removed is asked too: it refuses and tells the user why. What the
+        /// client panel shows of the node is hidden first, and shown again if it stays.
         /// </summary>
         public void DoRemove(RDCTreeNode node)
         {
-            node.RequestRemove(node.Parent == null ? Nodes : node.Parent.Nodes);
-            if (shownNode != null && shownNode.TreeView != this)
-                shownNode = null;
+            RDCTreeNode shown = null;
+            for (TreeNode parent = shownNode; parent != null; parent = parent.Parent)
+            {
+                if (parent == node)
+                    shown = shownNode;
+            }
+            if (shown != null)
+                Deselect();
+            if (!node.RequestRemove(node.Parent == null ? Nodes : node.Parent.Nodes) && shown != null)
+                SelectedNode = shown;
+        }
+
+        /// <summary>
+        /// Selects nothing and hides what the client panel shows, before nodes leave the tree.
+        /// </summary>
+        public void Deselect()
+        {
+            SelectedNode = null;
+            if (shownNode != null)
+                shownNode.Hide();
+            shownNode = null;
         }
 
         /// <summary>
