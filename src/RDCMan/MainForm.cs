@@ -44,6 +44,7 @@ namespace RDCMan
         private Client fullScreenClient;
         private FormBorderStyle savedBorderStyle;
         private FormWindowState savedWindowState;
+        private Rectangle savedBounds;
 
         public MainForm()
         {
@@ -370,8 +371,8 @@ namespace RDCMan
         }
 
         /// <summary>
-        /// The session fills the screen: the window loses its border and is maximized, and the
-        /// tree is hidden. The menu stays, to leave full screen again.
+        /// The session fills the screen: the window loses its border and covers the screen, and
+        /// the tree is hidden. The menu stays, to leave full screen again.
         /// </summary>
         public void GoFullScreenClient(Client client)
         {
@@ -380,10 +381,12 @@ namespace RDCMan
             fullScreenClient = client;
             savedBorderStyle = FormBorderStyle;
             savedWindowState = WindowState;
+            WindowState = FormWindowState.Normal;
+            savedBounds = Bounds;
             ServerTree.Hide();
             splitter.Hide();
             FormBorderStyle = FormBorderStyle.None;
-            WindowState = FormWindowState.Maximized;
+            Bounds = Screen.FromControl(this).Bounds;
             client.GoFullScreen();
         }
 
@@ -393,6 +396,7 @@ namespace RDCMan
                 return;
             fullScreenClient = null;
             FormBorderStyle = savedBorderStyle;
+            Bounds = savedBounds;
             WindowState = savedWindowState;
             ServerTree.Show();
             splitter.Show();
