@@ -39,6 +39,7 @@ namespace Tests
                     finally
                     {
                         if (MainForm.TheForm != null) MainForm.TheForm.Dispose();
+                        MainForm.TheForm = null;
                         done.Set();
                     }
                 });
@@ -56,6 +57,37 @@ namespace Tests
             form.Show();
             Pump(() => false, 50);
             return form;
+        }
+
+        /// <summary>
+        /// Opens the groups given as the file's inner XML, as File > Open does.
+        /// </summary>
+        public static MainForm Open(string groups)
+        {
+            MainForm form = MainForm.TheForm ?? NewForm();
+            string file = TempFile();
+            System.IO.File.WriteAllText(file, "<groups>" + groups + "</groups>");
+            form.OpenFile(file);
+            return form;
+        }
+
+        public static string TempFile()
+        {
+            return System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".rdg");
+        }
+
+        public static T Node<T>(string fullPath) where T : TreeNode
+        {
+            return Nodes(MainForm.TheForm.ServerTree.Nodes).OfType<T>().First(n => n.FullPath == fullPath);
+        }
+
+        public static System.Collections.Generic.IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                yield return node;
+                foreach (TreeNode child in Nodes(node.Nodes)) yield return child;
+            }
         }
 
         public static bool Pump(Func<bool> until, int milliseconds = 5000)
@@ -100,11 +132,12 @@ namespace Tests
         /// </summary>
         public static void Answer(Action<Form> answer)
         {
+            Form[] open = Application.OpenForms.Cast<Form>().ToArray();
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
             timer.Interval = 50;
             timer.Tick += (sender, e) =>
             {
-                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !open.Contains(f));
                 if (form == null) return;
                 timer.Stop();
                 timer.Dispose();
