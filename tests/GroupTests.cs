@@ -352,5 +352,94 @@ namespace Tests
                 Assert.Same(main.ServerTree, Group.ReconnectGroup.TreeView);
             });
         }
+        [Fact]
+        public void ConnectionTakesInheritedSettings()
+        {
+            System.Net.Sockets.TcpListener listener = UI.Listen();
+            UI.Run(() =>
+            {
+                MainForm main = UI.Open(Lab.Replace("3391", UI.Port(listener).ToString()) +
+                    "<group><properties><name>Refs</name><logonSettings inherit=\"FromGroup\"><groupName>Lab</groupName></logonSettings>" +
+                    "<remoteDesktop inherit=\"FromGroup\"><groupName>Lab</groupName></remoteDesktop></properties>" +
+                    "<group><properties><name>Sub</name></properties><server><name>127.0.0.1</name><displayName>C</displayName></server></group></group>");
+                Server server = UI.Node<Server>("Refs\\Sub\\C");
+                server.Connect();
+                Assert.True(UI.Pump(() => server.ImageIndex == (int)ImageConstants.Connected));
+                Assert.Equal(new object[] { "ops", "LAB", UI.Port(listener), true, 800, 600 },
+                    new object[] { server.client.UserName, server.client.Domain, server.client.AdvancedSettings2.RDPPort,
+                        server.client.AdvancedSettings2.ConnectToServerConsole, server.client.DesktopWidth, server.client.DesktopHeight });
+
+                main.ServerTree.SelectedNode = UI.Node<Group>("Lab");
+                UI.Answer(form =>
+                {
+                    ((GroupDialog)form).userNameTextBox.Text = "changed";
+                    UI.Click(form, "OK");
+                });
+                UI.Menu("Edit", "Properties...");
+                server.Disconnect();
+                Assert.True(UI.Pump(() => !server.IsConnected()));
+                server.Connect();
+                Assert.Equal("changed", server.client.UserName);
+
+                Group other = UI.Node<Group>("Other");
+                other.InheritSettings();
+                Assert.Equal(new object[] { 3389, "1024 x 768", Client.KeyboardHookMode.FullScreenClient },
+                    new object[] { other.port, other.RemoteDesktopSize.ToString(), other.KeyboardHookMode });
+            });
+            listener.Stop();
+        }
+
+        [Fact]
+        public void PropertiesRefuseInheritingFromAGroupThatIsGone()
+        {
+            UI.Run(() =>
+            {
+                MainForm main = UI.Open("<group><properties><name>Refs</name><logonSettings inherit=\"FromGroup\"><groupName>Gone</groupName></logonSettings></properties></group>");
+                main.ServerTree.SelectedNode = UI.Node<Group>("Refs");
+                string message = null;
+                UI.Answer(form =>
+                {
+                    GroupDialog dlg = (GroupDialog)form;
+                    Assert.Equal("Inherit from group Gone", dlg.InheritLogonSettings.FromParentCheck.Text.Replace("&", ""));
+                    Func<string> text = UI.AnswerMessage("OK");
+                    UI.Click(dlg, "OK");
+                    message = text();
+                    dlg.InheritLogonSettings.FromParentCheck.Checked = false;
+                    UI.Click(dlg, "OK");
+                });
+                UI.Menu("Edit", "Properties...");
+                Assert.Equal("Logon Settings inherit from group \"Gone\", which no longer exists", message);
+                Assert.Equal(InheritType.None, UI.Node<Group>("Refs").InheritLogonSettings.Kind);
+            });
+        }
+
+        [Fact]
+        public void PasswordIsStoredEncryptedAndConnectsInClear()
+        {
+            System.Net.Sockets.TcpListener listener = UI.Listen();
+            UI.Run(() =>
+            {
+                MainForm main = UI.Open(Lab);
+                main.ServerTree.SelectedNode = UI.Node<Group>("Lab");
+                UI.Answer(form =>
+                {
+                    GroupDialog dlg = (GroupDialog)form;
+                    dlg.passwordTextBox.Text = "pass word";
+                    dlg.passwordTextBox.Modified = true;
+                    dlg.portUpDown.Value = UI.Port(listener);
+                    UI.Click(dlg, "OK");
+                });
+                UI.Menu("Edit", "Properties...");
+                string file = UI.TempFile();
+                main.SaveFile(file);
+                Assert.DoesNotContain("pass word", File.ReadAllText(file));
+                main.OpenFile(file);
+                Assert.Equal("pass word", UI.Node<Group>("Lab").clearTextPassword);
+                Server server = UI.Node<Server>("Lab\\Alpha");
+                server.Connect();
+                Assert.Equal("pass word", server.client.AdvancedSettings2.ClearTextPassword);
+            });
+            listener.Stop();
+        }
     }
 }
