@@ -155,7 +155,7 @@ namespace Tests
             });
         }
 
-        static void AddServers(string serverName, string displayName, int low, int high)
+        internal static void AddServers(string serverName, string displayName, int low, int high)
         {
             UI.Answer(form =>
             {
