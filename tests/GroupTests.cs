@@ -151,6 +151,7 @@ namespace Tests
                 Group lab = UI.Node<Group>("Lab");
                 Assert.Equal(new[] { "Alpha", "Beta", "Db 10", "Db 9", "Web 01", "Web 02", "Web 03" }, lab.Nodes.Cast<TreeNode>().Select(n => n.Text));
                 Assert.Equal("web02.lab", UI.Node<Server>("Lab\\Web 02").serverName);
+                Assert.True(UI.Node<Server>("Lab\\Web 02").GetLabel().Visible);
                 Assert.Equal("db10", UI.Node<Server>("Lab\\Db 10").serverName);
             });
         }

@@ -69,6 +69,7 @@ namespace RDCMan
             server.ChangeImageIndex(ImageConstants.Disconnected);
             Place(group.Nodes, server);
             server.Invalidate();
+            DrawThumbnailsAgain();
         }
 
         public Group FindGroupByName(string fullPath)
@@ -108,7 +109,7 @@ namespace RDCMan
         /// <summary>
         /// The node takes its sort place again and the inherited settings of the whole tree are
         /// worked out anew. Entries of a renamed server take its text, and shown thumbnails are
-        /// drawn again.
+        /// drawn again, as they are when a server is added.
         /// </summary>
         public void NodeChanged(RDCTreeNode node)
         {
@@ -129,6 +130,11 @@ namespace RDCMan
                 }
             }
 
+            DrawThumbnailsAgain();
+        }
+
+        private void DrawThumbnailsAgain()
+        {
             Group shownGroup = shownNode as Group;
             if (shownGroup != null && shownGroup.IsInThumbnailMode)
             {
