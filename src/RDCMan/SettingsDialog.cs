@@ -484,8 +484,8 @@ namespace RDCMan
 
 			CustomSizeDialog dialog = new CustomSizeDialog();
 			// The button caption holds the current custom size. UpdateSettings and SetDefaults
-			// write it with RDCSize.ToString, and the OK branch below writes it as "W x H". RDCSize.FromString
-			// must be able to read both forms back.
+			// write it with RDCSize.ToString, and the OK branch below writes it as "W x H".
+			// RDCSize.FromString must be able to read both forms back.
 			RDCSize size = RDCSize.FromString( button.Text );
 			dialog.widthTextBox.Text = size.Width.ToString();
 			dialog.heightTextBox.Text = size.Height.ToString();
