@@ -174,10 +174,15 @@ namespace Tests
 
                 beta.Connect();
                 Assert.True(Connected(beta));
-                lab.showDisconnectedThumbnails = false;
-                lab.liveThumbnailUpdates = false;
-                main.ServerTree.SelectedNode = Group.ReconnectGroup;
-                main.ServerTree.SelectedNode = lab;
+                UI.Answer(form =>
+                {
+                    GroupDialog dlg = (GroupDialog)form;
+                    dlg.InheritDisplayCheckBox.Checked = false;
+                    dlg.ShowDisconnectedThumbnailsCheckBox.Checked = false;
+                    dlg.LiveThumbnailUpdatesCheckBox.Checked = false;
+                    UI.Click(dlg, "OK");
+                });
+                UI.Menu("Edit", "Properties...");
                 Assert.False(alpha.GetLabel().Visible || alpha.client.Visible);
                 Assert.Equal(new Point(8, 8), beta.GetLabel().Location);
                 Label box = main.clientPanel.Controls.OfType<ServerThumbnailBox>().Single(b => b.Visible);

@@ -135,7 +135,7 @@ namespace RDCMan
         private void DrawThumbnailsAgain()
         {
             Group shownGroup = shownNode as Group;
-            if (shownGroup != null && shownGroup.IsInThumbnailMode)
+            if (shownGroup != null)
             {
                 shownGroup.Hide();
                 shownGroup.Show();
