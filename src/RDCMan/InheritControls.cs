@@ -11,9 +11,8 @@ namespace RDCMan
     {
         public CheckBox FromParentCheck;
         private TabPage page;
-        // The kind the check box stands for when checked, and where the values come from.
+        // The kind the check box stands for when checked.
         private InheritType kind = InheritType.FromParent;
-        private string source;
 
         /// <summary>
         /// Adds the row and returns the next one, where the page's own controls start.
@@ -52,7 +51,7 @@ namespace RDCMan
         public void UpdateSettings(InheritSettingsType settings, string parentPath)
         {
             kind = settings.Kind == InheritType.FromGroup ? InheritType.FromGroup : InheritType.FromParent;
-            source = kind == InheritType.FromGroup ? settings.GroupName : parentPath;
+            string source = kind == InheritType.FromGroup ? settings.GroupName : parentPath;
             FromParentCheck.Text = (kind == InheritType.FromGroup ? "&Inherit from group " : "&Inherit from parent ") + source;
             FromParentCheck.Checked = settings.Kind != InheritType.None;
             EnableControls();

@@ -154,12 +154,10 @@ namespace RDCMan
                     rdcItem.Update();
             }
 
-            RDCTreeNode node = ServerTree.SelectedNode as RDCTreeNode;
-            Group group = node as Group;
-            if (group == null && node != null)
-                group = node.Parent as Group;
+            Group group = SelectedGroup();
             addServerMenuItem.Enabled = group != null && !group.IsVirtual;
 
+            RDCTreeNode node = ServerTree.SelectedNode as RDCTreeNode;
             // A Connected group entry can't be connected, so a group is judged by its children.
             bool anyConnected = false;
             bool allConnected = true;
@@ -173,6 +171,17 @@ namespace RDCMan
             Client client = SelectedClient();
             fullScreenMenuItem.Enabled = client != null && (node as ServerBase).IsConnected();
             fullScreenMenuItem.Checked = client != null && client.FullScreen;
+        }
+
+        /// <summary>
+        /// The selected group, or the selected server's group.
+        /// </summary>
+        private Group SelectedGroup()
+        {
+            TreeNode node = ServerTree.SelectedNode;
+            if (node == null || node is Group)
+                return node as Group;
+            return node.Parent as Group;
         }
 
         private Client SelectedClient()
@@ -269,11 +278,7 @@ namespace RDCMan
 
         private void EditAddServer_Click(object sender, EventArgs e)
         {
-            RDCTreeNode node = ServerTree.SelectedNode as RDCTreeNode;
-            Group group = node as Group;
-            if (group == null)
-                group = node.Parent as Group;
-            group.AddServers();
+            SelectedGroup().AddServers();
         }
 
         private void EditAddGroup_Click(object sender, EventArgs e)

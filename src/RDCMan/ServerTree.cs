@@ -53,7 +53,10 @@ namespace RDCMan
         public void ResumeSort()
         {
             if (--suspendSortCount == 0)
+            {
                 Sort(Nodes);
+                DrawThumbnailsAgain();
+            }
         }
 
         public void AddGroup(Group group, Group parent)
@@ -68,7 +71,9 @@ namespace RDCMan
             server.ChangeImageIndex(ImageConstants.Disconnected);
             Place(group.Nodes, server);
             server.Invalidate();
-            DrawThumbnailsAgain();
+            // Servers added while sorting is suspended are drawn when it resumes.
+            if (suspendSortCount == 0)
+                DrawThumbnailsAgain();
         }
 
         public Group FindGroupByName(string fullPath)
@@ -112,7 +117,7 @@ namespace RDCMan
         /// </summary>
         public void NodeChanged(RDCTreeNode node)
         {
-            Reposition(node, node.Parent == null ? Nodes : node.Parent.Nodes);
+            Reposition(node, ParentNodes(node));
             foreach (RDCTreeNode child in Nodes)
                 child.Invalidate();
 
@@ -147,7 +152,7 @@ namespace RDCMan
             if (node.ChangeImageIndex(index) && sortOrder == ServerTreeSortOrder.ByTypeThenByName &&
                 node.TreeView == this)
             {
-                Reposition(node, node.Parent == null ? Nodes : node.Parent.Nodes);
+                Reposition(node, ParentNodes(node));
             }
         }
 
@@ -165,7 +170,7 @@ namespace RDCMan
             }
             if (shown != null)
                 Deselect();
-            if (!node.RequestRemove(node.Parent == null ? Nodes : node.Parent.Nodes) && shown != null)
+            if (!node.RequestRemove(ParentNodes(node)) && shown != null)
                 SelectedNode = shown;
         }
 
@@ -175,9 +180,23 @@ namespace RDCMan
         public void Deselect()
         {
             SelectedNode = null;
+            ShowNode(null);
+        }
+
+        private void ShowNode(RDCTreeNode node)
+        {
+            if (node == shownNode)
+                return;
             if (shownNode != null)
                 shownNode.Hide();
-            shownNode = null;
+            shownNode = node;
+            if (node != null)
+                node.Show();
+        }
+
+        private TreeNodeCollection ParentNodes(TreeNode node)
+        {
+            return node.Parent == null ? Nodes : node.Parent.Nodes;
         }
 
         /// <summary>
@@ -246,16 +265,8 @@ namespace RDCMan
         protected override void OnAfterSelect(TreeViewEventArgs e)
         {
             base.OnAfterSelect(e);
-            if (moving)
-                return;
-            RDCTreeNode node = SelectedNode as RDCTreeNode;
-            if (node == shownNode)
-                return;
-            if (shownNode != null)
-                shownNode.Hide();
-            shownNode = node;
-            if (node != null)
-                node.Show();
+            if (!moving)
+                ShowNode(SelectedNode as RDCTreeNode);
         }
 
         /// <summary>
