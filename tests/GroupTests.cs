@@ -30,11 +30,17 @@ namespace Tests
         {
             UI.Run(() =>
             {
-                UI.Open("<group><properties><name>Old</name><expanded>False</expanded><inheritDisplay>False</inheritDisplay>" +
+                UI.Open("<group><properties><name>Lab</name></properties><server><name>l</name></server></group>" +
+                    "<group><properties><name>Old</name><expanded>False</expanded><inheritDisplay>False</inheritDisplay>" +
                     "<showLiveThumbnails>False</showLiveThumbnails><showDisconnectedThumbnails>False</showDisconnectedThumbnails></properties>" +
                     "<server><name>old.lab</name><displayname>Old server</displayname><thumbnailScale>3</thumbnailScale>" +
                     "<inheritLogon>false</inheritLogon><username>admin</username><domain>D</domain><port>4000</port><connectToConsole>true</connectToConsole>" +
-                    "<remoteDesktop inherit=\"FromGroup\"><groupName>Old</groupName></remoteDesktop></server></group>");
+                    "<remoteDesktop inherit=\"FromGroup\"><groupName>Old</groupName></remoteDesktop></server></group>" +
+                    "<group><properties><name>Other</name><expanded>False</expanded></properties>" +
+                    "<group><properties><name>Sub</name></properties><server><name>s</name></server></group></group>");
+                // One row each: Connected, Lab, Lab's server, Old, Other, Reconnect.
+                TreeView tree = MainForm.TheForm.ServerTree;
+                Assert.Equal(new[] { 0, 1, 3, 4, 5 }, tree.Nodes.Cast<TreeNode>().Select(n => (n.Bounds.Y - tree.Nodes[0].Bounds.Y) / tree.ItemHeight));
                 Group group = UI.Node<Group>("Old");
                 Server server = UI.Node<Server>("Old\\Old server");
                 Assert.False(group.liveThumbnailUpdates);
@@ -54,10 +60,19 @@ namespace Tests
         {
             UI.Run(() =>
             {
-                UI.NewForm();
+                MainForm form = UI.NewForm();
+                string file = UI.TempFile(), text = "<groups><group><properties><name>Bad</name></properties><server><name>x</name><bogus>1</bogus></server></group></groups>";
+                File.WriteAllText(file, text);
                 Func<string> message = UI.AnswerMessage("OK");
-                UI.Open("<group><properties><name>Bad</name></properties><server><name>x</name><bogus>1</bogus></server></group>");
+                form.OpenFile(file);
                 Assert.Equal("Unexpected Xml node 'bogus'", message());
+
+                // Save asks for a name, and the part that was read doesn't replace the file.
+                bool asked = false;
+                UI.Answer(dlg => { asked = true; UI.Click(dlg, "Cancel"); });
+                UI.Menu("File", "Save");
+                Assert.True(asked);
+                Assert.Equal(text, File.ReadAllText(file));
             });
         }
 

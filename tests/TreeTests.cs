@@ -78,6 +78,8 @@ namespace Tests
 
                 UI.Menu("View", "Sort", "By name");
                 Assert.Equal(new[] { "Aaa", "Alpha", "Beta" }, Texts(lab.Nodes));
+                // The shown thumbnails, one row, follow the new order.
+                Assert.Equal(Texts(lab.Nodes), lab.Nodes.Cast<Server>().OrderBy(s => s.GetLabel().Left).Select(s => s.Text));
             });
             listener.Stop();
         }

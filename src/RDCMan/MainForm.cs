@@ -222,7 +222,7 @@ namespace RDCMan
 
         /// <summary>
         /// Replaces the groups in the tree with the file's. A file the readers refuse stops the
-        /// load with their message.
+        /// load with their message, and Save then asks for a name.
         /// </summary>
         public void OpenFile(string file)
         {
@@ -240,19 +240,18 @@ namespace RDCMan
                     node.DoRemove();
                 }
 
-                fileName = file;
+                fileName = null;
                 ServerTree.SuspendSort();
                 try
                 {
                     foreach (XmlNode node in doc.DocumentElement.ChildNodes)
-                        new Group(node, null);
+                        new Group(node, null).Sort(new ServerTreeSortComparer(ServerTree.SortOrder));
                 }
                 finally
                 {
                     ServerTree.ResumeSort();
                 }
-                foreach (RDCTreeNode node in ServerTree.Nodes)
-                    (node as Group).Sort(new ServerTreeSortComparer(ServerTree.SortOrder));
+                fileName = file;
             }
             catch (Exception e)
             {

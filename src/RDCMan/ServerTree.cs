@@ -42,6 +42,7 @@ namespace RDCMan
             {
                 sortOrder = value;
                 Sort(Nodes);
+                DrawThumbnailsAgain();
             }
         }
 
