@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using RDCMan;
 using Xunit;
@@ -69,7 +71,17 @@ namespace Tests
 
                 // Save asks for a name, and the part that was read doesn't replace the file.
                 bool asked = false;
-                UI.Answer(dlg => { asked = true; UI.Click(dlg, "Cancel"); });
+                UI.Answer(dlg =>
+                {
+                    // Mono's dialog lists the folder on a thread of its own, which fails the run
+                    // when the dialog closes first.
+                    ListView files = UI.Find<ListView>(dlg, list => list.GetType().Name == "MWFFileView");
+                    object folders = files.GetType().GetField("vfs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(files);
+                    FieldInfo worker = folders.GetType().GetField("worker", BindingFlags.NonPublic | BindingFlags.Instance);
+                    UI.Pump(() => worker.GetValue(folders) is Thread thread && !thread.IsAlive);
+                    asked = true;
+                    UI.Click(dlg, "Cancel");
+                });
                 UI.Menu("File", "Save");
                 Assert.True(asked);
                 Assert.Equal(text, File.ReadAllText(file));
