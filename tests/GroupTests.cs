@@ -63,11 +63,12 @@ namespace Tests
             UI.Run(() =>
             {
                 MainForm form = UI.NewForm();
-                string file = UI.TempFile(), text = "<groups><group><properties><name>Bad</name></properties><server><name>x</name><bogus>1</bogus></server></group></groups>";
+                string file = UI.TempFile(), text = "<groups><group><properties><name>Bad</name></properties><server><name /><displayName /></server><server><name>x</name><bogus>1</bogus></server></group></groups>";
                 File.WriteAllText(file, text);
                 Func<string> message = UI.AnswerMessage("OK");
                 form.OpenFile(file);
                 Assert.Equal("Unexpected Xml node 'bogus'", message());
+                Assert.Single(UI.Node<Group>("Bad").Nodes);
 
                 // Save asks for a name, and the part that was read doesn't replace the file.
                 bool asked = false;
@@ -135,6 +136,7 @@ namespace Tests
                 Group web = UI.Node<Group>("Other\\Web");
                 Assert.False(web.liveThumbnailUpdates);
                 Assert.False(web.showDisconnectedThumbnails);
+                Assert.True(web.RemoteDesktopSizeSameAsClientAreaSize);
                 Assert.Equal("web", web.userName);
                 Assert.Same(web, MainForm.TheForm.ServerTree.SelectedNode);
             });

@@ -165,6 +165,7 @@ namespace Tests
                 Server alpha = UI.Node<Server>("Lab\\Alpha"), beta = UI.Node<Server>("Lab\\Beta"), gamma = UI.Node<Server>("Lab\\Gamma");
                 main.ServerTree.SelectedNode = lab;
                 int labelHeight = alpha.GetLabel().Height;
+                Assert.Equal(1, alpha.GetDepth());
                 // Three columns of 160 x 120 with 8 px spaces: the scale-2 server takes two of them
                 // and two rows, the others stack in the third column.
                 Assert.Equal(new Rectangle(8, 8 + labelHeight, 328, 248 + labelHeight), alpha.client.Bounds);

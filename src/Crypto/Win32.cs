@@ -18,6 +18,7 @@ namespace Crypto
         /// <summary>
         /// Size must hold the byte size of this struct for the native call to accept it.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Unicode)]
         public struct CryptProtectPromptStruct
         {
             public int Size;

@@ -185,7 +185,7 @@ namespace RDCMan
 				dlg.groupComboBox.Text = dlg.groupComboBox.Items[0] as string;
 			else
 				dlg.groupComboBox.Text = this.FullPath;
-			dlg.Enter += new EventHandler(dlg_VisibleChanged);
+			dlg.VisibleChanged += new EventHandler(dlg_VisibleChanged);
 
 			DialogResult result = dlg.ShowDialog(MainForm.TheForm);
 			if (result != DialogResult.OK)

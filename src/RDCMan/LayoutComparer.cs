@@ -42,13 +42,12 @@ namespace RDCMan
             }
             else
             {
-                // Depths are equal here, so both ancestor chains reach null together. The first
-                // level with a differing index decides the order.
+                // Depths are equal here, so both ancestor chains reach null together. The level
+                // nearest the root with a differing index decides the order.
                 while (node1 != null)
                 {
-                    cmp = (node1.Index - node2.Index);             
-                    if (cmp != 0)
-                        break;
+                    if (node1.Index != node2.Index)
+                        cmp = (node1.Index - node2.Index);             
                     node1 = node1.Parent;
                     node2 = node2.Parent;
                 }

@@ -96,11 +96,13 @@ namespace RDCMan
             DialogResult result = dialog.ShowDialog();
             if(result != DialogResult.OK)
             {
+                dialog.Dispose();
                 return;
             }
             
             // If FromString yields null, the current size is kept.
             RDCSize size = RDCSize.FromString(dialog.widthTextBox.Text, dialog.heightTextBox.Text);
+            dialog.Dispose();
             if(size != null)
             {
                 MainForm.TheForm.SetClientSize(size.Width, size.Height);
@@ -180,6 +182,7 @@ namespace RDCMan
             DialogResult result = dialog.ShowDialog();
             if(result != DialogResult.OK)
             {
+                dialog.Dispose();
                 return;
             }
             
@@ -193,6 +196,7 @@ namespace RDCMan
             {
               MainForm.TheForm.CustomTitleText = null;
             }
+            dialog.Dispose();
             MainForm.TheForm.SetTitle();
         }
     }

@@ -59,6 +59,7 @@
         this.InheritLocalResources = new InheritSettingsType("Local Resources");
         this.port = DefaultRDPPort;
         this.RemoteDesktopSize = new RDCSize(1024, 768);
+        this.RemoteDesktopSizeSameAsClientAreaSize = true;
         this.KeyboardHookMode = Client.KeyboardHookMode.FullScreenClient;
         this.needToUpdateInheritedSettings = true;
       }
@@ -81,8 +82,8 @@
       public abstract void AddToThumbnailList(ArrayList list);
 
       /// <summary>
-      /// Matches the description text against the logon and remote desktop settings. Any other text
-      /// throws.
+      /// Matches the description text against the logon, remote desktop and local resources
+      /// settings. Any other text throws.
       /// </summary>
       public InheritSettingsType GetInheritSettings(string description)
       {
@@ -96,6 +97,11 @@
           return InheritRemoteDesktop;
         }
 
+        if (String.Equals(description, InheritLocalResources.Description))
+        {
+          return InheritLocalResources;
+        }
+
         throw new Exception("Unexpected InheritSettingsType '" + description + "'");
       }
 
@@ -106,7 +112,7 @@
       public int GetDepth()
       {
         int depth = 0;
-        for (TreeNode node = this; node != null; node = node.Parent)
+        for (TreeNode node = this.Parent; node != null; node = node.Parent)
         {
           ++depth;
         }

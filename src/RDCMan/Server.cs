@@ -170,17 +170,17 @@ public class Server : ServerBase
         //
 
         foreach (XmlNode xmlServerChild in xmlNode.ChildNodes) {
-            // Named elements take their value from the first child node. Any other element goes to
-            // ReadXml for the shared settings.
+            // Names take the element's text, empty for an empty element, and the scale its first
+            // child node. Any other element goes to ReadXml for the shared settings.
             XmlNode childValue = xmlServerChild.FirstChild;
             switch (xmlServerChild.Name) {
                 // Both spellings are accepted on read. WriteXml writes only "displayName".
                 case "displayName":
                 case "displayname":
-                    Text = childValue.InnerText;
+                    Text = xmlServerChild.InnerText;
                     break;
                 case "name":
-                    serverName = childValue.InnerText;
+                    serverName = xmlServerChild.InnerText;
                     break;
                 case "thumbnailScale":
                     thumbnailScale = MainForm.TheForm.FmtCvrt.ToInt32(
@@ -201,18 +201,21 @@ public class Server : ServerBase
         DoRemove();
     }
     public override void DoRemove() {
-        // Refs are notified before the controls are disposed. Afterwards client and label are
-        // null, so no member that touches them can run on this server.
+        // Refs are notified before the controls are disposed. Afterwards client, label and
+        // thumbnail box are null, so no member that touches them can run on this server.
         foreach (ServerRef r in ServerRefList) {
             r.OnRemove();
         }
         Hide();
         MainForm.TheForm.RemoveClient(client);
         MainForm.TheForm.RemoveClient(label);
+        MainForm.TheForm.RemoveClient(thumbnailBox);
         client.Dispose();
         label.Dispose();
+        thumbnailBox.Dispose();
         client = null;
         label = null;
+        thumbnailBox = null;
     }
     protected override bool UpdateSettings(SettingsDialog dlg) {
         bool changed = base.UpdateSettings(dlg);

@@ -497,6 +497,7 @@ namespace RDCMan
 				// reads the setting back has to parse this text.
 				button.Text = dialog.widthTextBox.Text + " x " + dialog.heightTextBox.Text;
 			}
+			dialog.Dispose();
 		}
 
 
@@ -638,8 +639,8 @@ namespace RDCMan
 
 			// Remote desktop
 			this.InheritRemoteDesktop.FromParentCheck.Checked = true;
-			this.rdsSameAsCARadio.Checked = true;
 			this.rds1024x768radio.Checked = true;
+			this.rdsSameAsCARadio.Checked = true;
 			this.rdsCustomButton.Text = new RDCSize( 1024, 768 ).ToString();
 
 			// Local resources
@@ -669,6 +670,7 @@ namespace RDCMan
 		{
 			if( !this.InheritLogonSettings.IsValid( "Logon Settings", this.AssociatedNode ) ) return false;
 			if( !this.InheritRemoteDesktop.IsValid( "Remote Desktop", this.AssociatedNode ) ) return false;
+			if( !this.InheritLocalResources.IsValid( "Local Resources", this.AssociatedNode ) ) return false;
 
 			return true;
 		}
