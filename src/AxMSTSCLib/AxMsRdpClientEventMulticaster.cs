@@ -23,8 +23,7 @@ namespace AxMSTSCLib
 		public virtual AutoReconnectContinueState OnAutoReconnecting(System.Int32 disconnectReason, System.Int32 attemptCount)
 		{
 			IMsTscAxEvents_OnAutoReconnectingEvent e = new IMsTscAxEvents_OnAutoReconnectingEvent(disconnectReason, attemptCount);
-			AutoReconnectContinueState retVal = parent.RaiseOnOnAutoReconnecting(parent, e);
-			return retVal;
+			return parent.RaiseOnOnAutoReconnecting(parent, e);
 		}
 
 		/// <summary>
@@ -34,8 +33,7 @@ namespace AxMSTSCLib
 		public virtual bool OnReceivedTSPublicKey(System.String publicKey)
 		{
 			IMsTscAxEvents_OnReceivedTSPublicKeyEvent e = new IMsTscAxEvents_OnReceivedTSPublicKeyEvent(publicKey);
-			bool retVal = parent.RaiseOnOnReceivedTSPublicKey(parent, e);
-			return retVal;
+			return parent.RaiseOnOnReceivedTSPublicKey(parent, e);
 		}
 
 		/// <summary>
@@ -44,8 +42,7 @@ namespace AxMSTSCLib
 		public virtual bool OnConfirmClose()
 		{
 			IMsTscAxEvents_OnConfirmCloseEvent e = new IMsTscAxEvents_OnConfirmCloseEvent();
-			bool retVal = parent.RaiseOnOnConfirmClose(parent, e);
-			return retVal;
+			return parent.RaiseOnOnConfirmClose(parent, e);
 		}
 
 		public virtual void OnRequestContainerMinimize()

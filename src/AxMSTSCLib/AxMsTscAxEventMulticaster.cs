@@ -22,8 +22,7 @@ namespace AxMSTSCLib
             AxMSTSCLib.IMsTscAxEvents_OnAutoReconnectingEvent e = new AxMSTSCLib.IMsTscAxEvents_OnAutoReconnectingEvent(disconnectReason, attemptCount);
             // The host's handler result is passed straight back to the control, so whatever the
             // handler sets on the event arguments decides whether reconnection continues.
-            MSTSCLib.AutoReconnectContinueState m = this.parent.RaiseOnOnAutoReconnecting(this.parent, e);
-            return m;
+            return this.parent.RaiseOnOnAutoReconnecting(this.parent, e);
         }
 
         public virtual bool OnReceivedTSPublicKey(string publicKey)
@@ -31,8 +30,7 @@ namespace AxMSTSCLib
             AxMSTSCLib.IMsTscAxEvents_OnReceivedTSPublicKeyEvent e = new AxMSTSCLib.IMsTscAxEvents_OnReceivedTSPublicKeyEvent(publicKey);
             // The boolean goes back to the control as the answer to the public key check, so a
             // handler's choice here directly affects whether the connection proceeds.
-            bool m = this.parent.RaiseOnOnReceivedTSPublicKey(this.parent, e);
-            return m;
+            return this.parent.RaiseOnOnReceivedTSPublicKey(this.parent, e);
         }
 
         public virtual bool OnConfirmClose()
@@ -40,8 +38,7 @@ namespace AxMSTSCLib
             AxMSTSCLib.IMsTscAxEvents_OnConfirmCloseEvent e = new AxMSTSCLib.IMsTscAxEvents_OnConfirmCloseEvent();
             // The returned value is handed back to the control as its close confirmation; changing
             // this return changes close behaviour, not just notification.
-            bool m = this.parent.RaiseOnOnConfirmClose(this.parent, e);
-            return m;
+            return this.parent.RaiseOnOnConfirmClose(this.parent, e);
         }
 
         public virtual void OnRequestContainerMinimize()

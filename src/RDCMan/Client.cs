@@ -134,7 +134,7 @@ public class Client : AxMSTSCLib.AxMsRdpClient {
     protected override void WndProc(ref Message m) {
         // Remap WM_MOUSEACTIVATE to WM_SETFOCUS
         if (m.Msg == 33)
-            m.Msg = ( int )0x7;
+            m.Msg = 0x7;
         // Call base
         base.WndProc(ref m);
     }

@@ -50,7 +50,7 @@ namespace RDCMan
 
         public void DrawThumbnails ()
         {
-            int x, y, i, j, c;
+            int x, y, i, j;
             int tabIndex = 1;
             int nsize = thumbnailList.Count;
             // It's possible that all the servers were deleted w/o exiting
@@ -153,11 +153,10 @@ namespace RDCMan
             }
             // Marks servers already placed, indexed by Scratch. Each server's Scratch must be a
             // distinct index below nsize.
-            BitArray done = new System.Collections.BitArray(nsize);
+            BitArray done = new BitArray(nsize);
             // now layout servers, row by row
             int numDone = 0;
             i = j = 0;
-            c = 0;           
 
             // iterate until all done
             while (numDone < nsize)
@@ -248,10 +247,9 @@ namespace RDCMan
             if (server != null)
             {
                 // resize this one
-                ServerBase thisServer = server;
-                if (!thisServer.GetIsThumbnail())
+                if (!server.GetIsThumbnail())
                 {
-                    thisServer.SetSize(Size);
+                    server.SetSize(Size);
                 }
             }
             else

@@ -25,10 +25,7 @@ namespace RDCMan
             {
                 return cmp;
             }
-            int d1 = c1.GetDepth();
-            int d2 = c2.GetDepth();
-
-            cmp = d1 - d2;
+            cmp = c1.GetDepth() - c2.GetDepth();
             if (cmp != 0)
             {
                 return cmp;
@@ -47,7 +44,7 @@ namespace RDCMan
                 while (node1 != null)
                 {
                     if (node1.Index != node2.Index)
-                        cmp = (node1.Index - node2.Index);             
+                        cmp = node1.Index - node2.Index;             
                     node1 = node1.Parent;
                     node2 = node2.Parent;
                 }

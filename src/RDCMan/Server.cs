@@ -85,7 +85,7 @@ public class Server : ServerBase
     public override void SetIsThumbnail( bool value ) {
         if (!value) {
             Hide();
-            client.TabIndex = ( int )1;
+            client.TabIndex = 1;
             client.TabStop = true;
             SetLocation(new Point(0,0));
             SetSize(MainForm.TheForm.NewClientSize());
@@ -361,7 +361,7 @@ public class Server : ServerBase
     private void OnConnected( object sender, EventArgs e ) {
         thumbnailBox.Text = "Connected";
         // The ref registers itself in its constructor, so the loop below notifies it too.
-        ServerConnectedRef r = new ServerConnectedRef(this);
+        new ServerConnectedRef(this);
         ServerTree.ChangeImageIndex(this, ImageConstants.Connected);
         foreach (ServerRef onc in ServerRefList) {
             onc.OnConnected();
@@ -436,7 +436,7 @@ public class Server : ServerBase
         dlg.UpdateSettings(this);
         dlg.serverNameTextBox.Text = serverName;
         dlg.displayNameTextBox.Text = Text;
-        dlg.thumbnailScaleUpDown.Value = ( decimal )thumbnailScale;
+        dlg.thumbnailScaleUpDown.Value = thumbnailScale;
         dlg.groupComboBox.Text = Parent.FullPath;
         bool changed;
         DialogResult result = dlg.ShowDialog(MainForm.TheForm);

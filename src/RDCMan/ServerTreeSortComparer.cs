@@ -37,8 +37,7 @@ namespace RDCMan
             }
             
             // Otherwise sort by name
-            result = String.Compare(node1.Text, node2.Text);
-            return result;
+            return String.Compare(node1.Text, node2.Text);
         }
     }
 }

@@ -563,10 +563,9 @@ namespace RDCMan
 				this.passwordTextBox.Text = "";
 			}
 			this.domainTextBox.Text = settings.domain;
-			int port = settings.port;
 			// The port is assigned through Text rather than Value, so the NumericUpDown parses it
 			// and applies its 1 to 65535 range when it commits.
-			this.portUpDown.Text = port.ToString();
+			this.portUpDown.Text = settings.port.ToString();
 			this.connectToConsoleCheckBox.Checked = settings.connectToConsole;
 
 			this.InheritRemoteDesktop.UpdateSettings( settings.InheritRemoteDesktop, settings.ParentPath );
@@ -656,8 +655,7 @@ namespace RDCMan
 
 		public DialogResult ShowDialog( Form form )
 		{
-			DialogResult result = base.ShowDialog(form);
-			return result;
+			return base.ShowDialog(form);
 		}
 
 
