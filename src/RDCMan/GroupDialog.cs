@@ -124,7 +124,7 @@ namespace RDCMan
 			this.tabPage3.Controls.Add(InheritDisplayCheckBox);
 			this.tabPage3.Controls.Add(LiveThumbnailUpdatesCheckBox);
 			this.tabPage3.Controls.Add(ShowDisconnectedThumbnailsCheckBox);
-			this.tabPage3.Location = new System.Drawing.Point(4, 22);
+			this.tabPage3.Location = FormTools.TopLeftLocation();
 			this.tabPage3.Name = "tabPage3";
 			this.tabPage3.TabIndex = 2;
 			this.tabPage3.Text = "Display Settings";

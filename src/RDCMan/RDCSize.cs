@@ -14,10 +14,9 @@ namespace RDCMan {
             if (index == -1) {
                 return null;
             }
-            // The 3 skipped here is the length of sepStr, so changing the separator text requires
-            // changing this offset too. "1024 x 768" finds index 4 and splits into "1024" and
+            // The separator is skipped: "1024 x 768" finds index 4 and splits into "1024" and
             // "768".
-            return RDCSize.FromString(dim.Substring(0, index), dim.Substring(index + 3));
+            return RDCSize.FromString(dim.Substring(0, index), dim.Substring(index + RDCSize.sepStr.Length));
         }
         
         public static RDCSize FromString(string widthStr, string heightStr) {

@@ -531,8 +531,9 @@ namespace RDCMan
 
 		private void UpdatePortDefaultLabel()
 		{
-			// 3389 is the port SetDefaults assigns. The hint appears only for that exact value.
-			if( this.portUpDown.Value == 3389 )
+			// The default port is the one SetDefaults assigns. The hint appears only for that exact
+			// value.
+			if( this.portUpDown.Value == RDCTreeNode.DefaultRDPPort )
 			{
 				this.portDefaultLabel.Text = "(default)";
 			}
@@ -634,7 +635,7 @@ namespace RDCMan
 			this.InheritLogonSettings.FromParentCheck.Checked = true;
 			this.userNameTextBox.Text = System.Environment.GetEnvironmentVariable("USERNAME");
 			this.domainTextBox.Text = System.Environment.GetEnvironmentVariable("USERDOMAIN");
-			this.portUpDown.Value = 3389;
+			this.portUpDown.Value = RDCTreeNode.DefaultRDPPort;
 
 			// Remote desktop
 			this.InheritRemoteDesktop.FromParentCheck.Checked = true;
