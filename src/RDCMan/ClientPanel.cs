@@ -151,7 +151,7 @@ namespace RDCMan
                     }
                 }
             }
-            // Marks servers already placed, indexed by Scratch. Each server's Scratch must be a
+            // Marks servers already placed, indexed by ThumbnailListIndex. Each server's must be a
             // distinct index below nsize.
             BitArray done = new BitArray(nsize);
             // now layout servers, row by row
@@ -170,10 +170,10 @@ namespace RDCMan
 
                     continue;
                 }
-                int scratch = server.Scratch;
-                if (!done[scratch])
+                int index = server.ThumbnailListIndex;
+                if (!done[index])
                 {
-                    done[scratch] = true;
+                    done[index] = true;
                     maxSize = server.GetThumbnailScale();
                     // A thumbnail of scale n spans n cells plus the gaps between them, e.g. scale
                     // 2: 2 * 200 + 10 = 410 wide.

@@ -19,8 +19,8 @@ namespace RDCMan
 		private System.Windows.Forms.GroupBox displayGroupBox;
 		public System.Windows.Forms.CheckBox LiveThumbnailUpdatesCheckBox;
 		public System.Windows.Forms.CheckBox ShowDisconnectedThumbnailsCheckBox;
-		private System.Windows.Forms.TabPage tabPage1;
-		private System.Windows.Forms.TabPage tabPage3;
+		private System.Windows.Forms.TabPage groupSettingsTabPage;
+		private System.Windows.Forms.TabPage displaySettingsTabPage;
 
 		//---------------------------------------------------
 
@@ -38,8 +38,8 @@ namespace RDCMan
 			ShowDisconnectedThumbnailsCheckBox = new CheckBox();
 			SuspendLayout();
 
-			this.tabPage1 = new System.Windows.Forms.TabPage();
-			this.tabPage3 = new System.Windows.Forms.TabPage();
+			this.groupSettingsTabPage = new System.Windows.Forms.TabPage();
+			this.displaySettingsTabPage = new System.Windows.Forms.TabPage();
 
 			int tabIndex = 0;
 			
@@ -74,25 +74,25 @@ namespace RDCMan
 			// The parent can only be picked from the listed paths, not typed.
 			groupComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 
-			// tabPage1
+			// groupSettingsTabPage
 
-			tabPage1.BackColor = System.Drawing.SystemColors.Control;
-			tabPage1.Controls.Add(GroupNameLabel);
-			tabPage1.Controls.Add(GroupNameTextBox);
-			tabPage1.Controls.Add(groupLabel);
-			tabPage1.Controls.Add(groupComboBox);
+			groupSettingsTabPage.BackColor = System.Drawing.SystemColors.Control;
+			groupSettingsTabPage.Controls.Add(GroupNameLabel);
+			groupSettingsTabPage.Controls.Add(GroupNameTextBox);
+			groupSettingsTabPage.Controls.Add(groupLabel);
+			groupSettingsTabPage.Controls.Add(groupComboBox);
 
-			int j = 0;
-			tabPage1.Location = FormTools.TopLeftLocation();
-			tabPage1.Name = "tabPage1";
-			tabPage1.TabIndex = j++;
-			tabPage1.Text = "Group Settings";
-			this.TabControl.Controls.Add(this.tabPage1);
+			int tabPageNum = 0;
+			groupSettingsTabPage.Location = FormTools.TopLeftLocation();
+			groupSettingsTabPage.Name = "GroupSettingsTabPage";
+			groupSettingsTabPage.TabIndex = tabPageNum++;
+			groupSettingsTabPage.Text = "Group Settings";
+			this.TabControl.Controls.Add(this.groupSettingsTabPage);
 
 			// Each tab page helper takes the next page index and returns the one after it.
-			j = CreateLogonSettingsTabPage(j);
-			j = CreateRemoteDesktopTabPage(j);
-			j = CreateLocalResourcesTabPage(j);
+			tabPageNum = CreateLogonSettingsTabPage(tabPageNum);
+			tabPageNum = CreateRemoteDesktopTabPage(tabPageNum);
+			tabPageNum = CreateLocalResourcesTabPage(tabPageNum);
 
 			// InheritDisplayCheckBox
 			
@@ -118,22 +118,22 @@ namespace RDCMan
 			ShowDisconnectedThumbnailsCheckBox.TabIndex = tabIndex++;
 			ShowDisconnectedThumbnailsCheckBox.Text = "Show &disconnected thumbnails";
 
-			// tabPage3
+			// displaySettingsTabPage
 			
-			this.tabPage3.BackColor = System.Drawing.SystemColors.Control;
-			this.tabPage3.Controls.Add(InheritDisplayCheckBox);
-			this.tabPage3.Controls.Add(LiveThumbnailUpdatesCheckBox);
-			this.tabPage3.Controls.Add(ShowDisconnectedThumbnailsCheckBox);
-			this.tabPage3.Location = FormTools.TopLeftLocation();
-			this.tabPage3.Name = "tabPage3";
-			this.tabPage3.TabIndex = 2;
-			this.tabPage3.Text = "Display Settings";
-			this.TabControl.Controls.Add(this.tabPage3);
+			this.displaySettingsTabPage.BackColor = System.Drawing.SystemColors.Control;
+			this.displaySettingsTabPage.Controls.Add(InheritDisplayCheckBox);
+			this.displaySettingsTabPage.Controls.Add(LiveThumbnailUpdatesCheckBox);
+			this.displaySettingsTabPage.Controls.Add(ShowDisconnectedThumbnailsCheckBox);
+			this.displaySettingsTabPage.Location = FormTools.TopLeftLocation();
+			this.displaySettingsTabPage.Name = "DisplaySettingsTabPage";
+			this.displaySettingsTabPage.TabIndex = 2;
+			this.displaySettingsTabPage.Text = "Display Settings";
+			this.TabControl.Controls.Add(this.displaySettingsTabPage);
 
-			// tabPage1-3
+			// every tab page the size of the logon page
 
-			tabPage1.Size = LogonSettingsTabPage.Size;
-			tabPage3.Size = LogonSettingsTabPage.Size;
+			groupSettingsTabPage.Size = LogonSettingsTabPage.Size;
+			displaySettingsTabPage.Size = LogonSettingsTabPage.Size;
 
 			// The buttons get tab indices that follow the display controls.
 			InitButtons(TabControl, tabIndex);

@@ -487,21 +487,21 @@
       /// </summary>
       private void UpdateValue(CheckBox checkBox, ref bool value, ref bool anyChanged)
       {
-        bool m = checkBox.Checked;
-        if (value != m)
+        bool isChecked = checkBox.Checked;
+        if (value != isChecked)
         {
           anyChanged = true;
-          value = m;
+          value = isChecked;
         }
       }
 
       private void UpdateValue(TextBox textBox, ref string value, ref bool anyChanged)
       {
-        string n = textBox.Text;
-        if (value != n)
+        string text = textBox.Text;
+        if (value != text)
         {
           anyChanged = true;
-          value = n;
+          value = text;
         }
       }
 

@@ -23,7 +23,7 @@ public abstract class ServerBase : RDCTreeNode
     /// Index of this server in the list passed to AddToThumbnailList. It stays valid only while
     /// nothing is removed or reordered in that list.
     /// </summary>
-    public int Scratch;
+    public int ThumbnailListIndex;
 
     public abstract int GetThumbnailScale();
 
@@ -49,8 +49,9 @@ public abstract class ServerBase : RDCTreeNode
     /// and go directly to our array element, saving the loop.
     /// </summary>
     public override void AddToThumbnailList( ArrayList list ) {
-        // With 3 entries already in the list, Scratch becomes 3 and this server is list[3].
-        Scratch = list.Count;
+        // With 3 entries already in the list, ThumbnailListIndex becomes 3 and this server is
+        // list[3].
+        ThumbnailListIndex = list.Count;
         list.Add( this );
     }
 }
@@ -363,8 +364,8 @@ public class Server : ServerBase
         // The ref registers itself in its constructor, so the loop below notifies it too.
         new ServerConnectedRef(this);
         ServerTree.ChangeImageIndex(this, ImageConstants.Connected);
-        foreach (ServerRef onc in ServerRefList) {
-            onc.OnConnected();
+        foreach (ServerRef serverRef in ServerRefList) {
+            serverRef.OnConnected();
         }
     }
     private MSTSCLib.AutoReconnectContinueState OnReconnecting( object sender,

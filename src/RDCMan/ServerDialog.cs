@@ -29,8 +29,8 @@ namespace RDCMan
         /// </summary>
         private bool ServerNameMatchesDisplayName;
 
-        private TabPage tabPage1;
-        private TabPage tabPage3;
+        private TabPage serverSettingsTabPage;
+        private TabPage displaySettingsTabPage;
 
         /// <summary>
         /// A null server means the add case. The dialog takes its tab pages from the base class and
@@ -51,8 +51,8 @@ namespace RDCMan
             //
             // Server settings tab
             //
-            this.tabPage1 = new TabPage();
-            this.tabPage3 = new TabPage();
+            this.serverSettingsTabPage = new TabPage();
+            this.displaySettingsTabPage = new TabPage();
             // Tab order counts up across the Server Settings page and starts again from zero on
             // the Display settings page.
             int tabIndex = 0;
@@ -137,26 +137,26 @@ namespace RDCMan
             // DropDownList allows only an existing group, not free text.
             this.groupComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 
-            this.tabPage1.BackColor = System.Drawing.SystemColors.Control;
-            this.tabPage1.Controls.Add(this.rangeLabel);
-            this.tabPage1.Controls.Add(this.rangeLowUpDown);
-            this.tabPage1.Controls.Add(this.toLabel);
-            this.tabPage1.Controls.Add(this.rangeHighUpDown);
-            this.tabPage1.Controls.Add(this.serverNameLabel);
-            this.tabPage1.Controls.Add(this.serverNameTextBox);
-            this.tabPage1.Controls.Add(this.displayNameLabel);
-            this.tabPage1.Controls.Add(this.displayNameTextBox);
-            this.tabPage1.Controls.Add(this.groupLabel);
-            this.tabPage1.Controls.Add(this.groupComboBox);
+            this.serverSettingsTabPage.BackColor = System.Drawing.SystemColors.Control;
+            this.serverSettingsTabPage.Controls.Add(this.rangeLabel);
+            this.serverSettingsTabPage.Controls.Add(this.rangeLowUpDown);
+            this.serverSettingsTabPage.Controls.Add(this.toLabel);
+            this.serverSettingsTabPage.Controls.Add(this.rangeHighUpDown);
+            this.serverSettingsTabPage.Controls.Add(this.serverNameLabel);
+            this.serverSettingsTabPage.Controls.Add(this.serverNameTextBox);
+            this.serverSettingsTabPage.Controls.Add(this.displayNameLabel);
+            this.serverSettingsTabPage.Controls.Add(this.displayNameTextBox);
+            this.serverSettingsTabPage.Controls.Add(this.groupLabel);
+            this.serverSettingsTabPage.Controls.Add(this.groupComboBox);
 
             int tabPageNum = 0;
             // just give them a place to start
-            this.tabPage1.Location = FormTools.TopLeftLocation();
-            this.tabPage1.Name = "tabPage1";
-            this.tabPage1.TabIndex = tabPageNum++;
-            this.tabPage1.Text = "Server Settings";
+            this.serverSettingsTabPage.Location = FormTools.TopLeftLocation();
+            this.serverSettingsTabPage.Name = "ServerSettingsTabPage";
+            this.serverSettingsTabPage.TabIndex = tabPageNum++;
+            this.serverSettingsTabPage.Text = "Server Settings";
 
-            this.TabControl.Controls.Add(this.tabPage1);
+            this.TabControl.Controls.Add(this.serverSettingsTabPage);
 
             //
             // Logon settings
@@ -188,20 +188,20 @@ namespace RDCMan
             this.thumbnailScaleUpDown.Maximum = 5;
             this.thumbnailScaleUpDown.Size = new Size(40, 30);
             this.thumbnailScaleUpDown.TabIndex = tabIndex++;
-            this.tabPage3.Controls.Add(this.thumbnailScaleLabel);
-            this.tabPage3.Controls.Add(this.thumbnailScaleUpDown);
-            this.tabPage3.Text = "Display settings";
+            this.displaySettingsTabPage.Controls.Add(this.thumbnailScaleLabel);
+            this.displaySettingsTabPage.Controls.Add(this.thumbnailScaleUpDown);
+            this.displaySettingsTabPage.Text = "Display settings";
 
-            this.TabControl.Controls.Add(this.tabPage3);
+            this.TabControl.Controls.Add(this.displaySettingsTabPage);
             
             // Every page takes the logon page's size, so these size lines must run after
             // CreateLogonSettingsTabPage.
-            this.tabPage1.Size = this.LogonSettingsTabPage.Size; // ensure all tab pages are same size
-            this.tabPage3.Size = this.LogonSettingsTabPage.Size;
+            this.serverSettingsTabPage.Size = this.LogonSettingsTabPage.Size; // ensure all tab pages are same size
+            this.displaySettingsTabPage.Size = this.LogonSettingsTabPage.Size;
 
             // The buttons go on the last page, and their tab indices continue from that page's
             // counter.
-            this.InitButtons(this.tabPage3, tabIndex);
+            this.InitButtons(this.displaySettingsTabPage, tabIndex);
         }
 
         void Init()
