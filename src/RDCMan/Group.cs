@@ -519,42 +519,39 @@ namespace RDCMan
 		// only used while loading from files, so don't care about efficiency:
 		public void Sort(IComparer comparer)
 		{
-			if (this == null)
-				return;
-
 			// sort each child group:
-			foreach (TreeNode x in Nodes)
+			foreach (TreeNode node in Nodes)
 			{				
-				Group c = x as Group;
-				if (c != null) 
+				Group group = node as Group;
+				if (group != null) 
 				{
-					c.Sort(comparer);
+					group.Sort(comparer);
 				}
 			}
 
 			// get all server children:
 			ArrayList servers = new ArrayList(Nodes.Count);
-			foreach (TreeNode x in Nodes)
+			foreach (TreeNode node in Nodes)
 			{				
-				ServerBase y = x as ServerBase;
-				if (y != null) 
+				ServerBase server = node as ServerBase;
+				if (server != null) 
 				{
-					servers.Add(y);
+					servers.Add(server);
 				}
 			}
 			// sort the server list:
 			servers.Sort(comparer);
 
 			// remove all server children:			
-			foreach (TreeNode x in servers)
+			foreach (TreeNode node in servers)
 			{				
-				Nodes.Remove(x);
+				Nodes.Remove(node);
 			}
 
 			// put them back in the right order:
-			foreach (TreeNode x in servers)
+			foreach (TreeNode node in servers)
 			{									
-				Nodes.Add(x);
+				Nodes.Add(node);
 			}
 
 		}
