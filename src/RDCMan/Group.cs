@@ -659,7 +659,8 @@ namespace RDCMan
 		}
 
 		/// <summary>
-		/// This handler is attached to the dialog's Enter event and puts focus on the server name.
+		/// This handler is attached to the dialog's VisibleChanged event and puts focus on the server
+		/// name.
 		/// </summary>
 		private void dlg_VisibleChanged(object sender, EventArgs e)
 		{
