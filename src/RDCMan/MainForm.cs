@@ -34,6 +34,7 @@ namespace RDCMan
         public string CustomTitleText;
 
         private const string DefaultTitle = "RDCMan";
+        private const string FileFilter = "Server groups (*.rdg)|*.rdg|All files (*.*)|*.*";
         private Splitter splitter;
         private NotifyIcon notifyIcon;
         private string fileName;
@@ -193,7 +194,7 @@ namespace RDCMan
         private void FileOpen_Click(object sender, EventArgs e)
         {
             OpenFileDialog dlg = new OpenFileDialog();
-            dlg.Filter = "Server groups (*.rdg)|*.rdg|All files (*.*)|*.*";
+            dlg.Filter = FileFilter;
             if (dlg.ShowDialog(this) == DialogResult.OK)
                 OpenFile(dlg.FileName);
         }
@@ -209,7 +210,7 @@ namespace RDCMan
         private void FileSaveAs_Click(object sender, EventArgs e)
         {
             SaveFileDialog dlg = new SaveFileDialog();
-            dlg.Filter = "Server groups (*.rdg)|*.rdg|All files (*.*)|*.*";
+            dlg.Filter = FileFilter;
             dlg.DefaultExt = "rdg";
             if (dlg.ShowDialog(this) == DialogResult.OK)
                 SaveFile(dlg.FileName);
