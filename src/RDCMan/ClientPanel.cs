@@ -151,8 +151,8 @@ namespace RDCMan
                     }
                 }
             }
-            // Marks servers already placed, indexed by ThumbnailListIndex. Each server's must be a
-            // distinct index below nsize.
+            // Marks servers already placed, indexed by ThumbnailListIndex, which must be distinct
+            // for each server and below nsize.
             BitArray done = new BitArray(nsize);
             // now layout servers, row by row
             int numDone = 0;
